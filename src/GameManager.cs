@@ -184,6 +184,7 @@ public class GameManager : MonoBehaviour {
 				Quest2Button.GetComponent<Button>().interactable = false;
 				Quest2Button.GetComponentInChildren<Text>().color = new Color(1,1,1,0);
 				sendQuest2 = false;
+				isCol = false;
 				quest2Id = UnityEngine.Random.Range(1, 20);
 			}
 
