@@ -43,15 +43,16 @@ namespace UnityEngine
 			foreach(var b in Behaviours())
 				Call(b, "Update");
 
-			objects.RemoveAll(o => destroyed.Any(d => o == d || Under(o, d)));
+			objects.RemoveAll(o => destroyed.Any(d => Under(o, d)));
 			destroyed.Clear();
 			if(pending != null)
 				Load(pending);
 			Input.anyKeyDown = false;
 		}
 
+		// The object itself or one of its children.
 		static bool Under(GameObject o, GameObject d) =>
-			o.transform.parent is Transform p && (p.gameObject == d || Under(p.gameObject, d));
+			o == d || o.transform.parent is Transform p && Under(p.gameObject, d);
 
 		static List<MonoBehaviour> Behaviours() =>
 			objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>()).ToList();
